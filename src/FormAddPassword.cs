@@ -168,7 +168,7 @@ namespace PasswordManagementSystem
         }
 
         //Function to make a value safe to place in a request url
-        private static string Escape(string value)
+        internal static string Escape(string value)
         {
             return Uri.EscapeDataString(value ?? string.Empty);
         }
@@ -182,7 +182,7 @@ namespace PasswordManagementSystem
             Close();
         }
         //Function used to upload to the database
-        private string SendRequest(string url)
+        internal static string SendRequest(string url)
         {
             try
             {
