@@ -110,7 +110,7 @@ namespace PasswordServer
             switch (page)
             {
                 case "/login.php":
-                    int index = Array.FindIndex(accounts, a => a.Split(new[] { ':' }, 2)[0] == row.Username && a.Substring(a.IndexOf(':') + 1) == row.Password);
+                    int index = Array.IndexOf(accounts, row.Username + ":" + row.Password);
                     return index < 0 ? "" : (index + 1).ToString();
                 case "/addPassword.php":
                     row.PassID = Passwords.Count + 1;

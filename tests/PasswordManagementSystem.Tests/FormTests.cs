@@ -42,12 +42,18 @@ namespace PasswordManagementSystem.Tests
             return Application.OpenForms.OfType<T>().SingleOrDefault(f => f.Visible);
         }
 
-        public void Dispose()
+        //Closes every form a test left open
+        internal static void CloseAll()
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 form.Close();
             }
+        }
+
+        public void Dispose()
+        {
+            CloseAll();
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace PasswordManagementSystem.Tests
 
         public void Dispose()
         {
-            new FormTests().Dispose();
+            CloseAll();
             server.Stop();
         }
 
