@@ -44,13 +44,17 @@ namespace PasswordManagementSystem
             textBoxConfirm.PasswordChar = '*';
         }
 
-        //Function to shift each character of a string by the given amount
+        //Function to shift each lowercase letter of a string by the given amount; other characters stay as they are
         private static string Caesar(string value, int shift)
         {
             char[] buffer = value.ToCharArray();
             for (int i = 0; i < buffer.Length; i++)
             {
                 char letter = buffer[i];
+                if (letter < 'a' || letter > 'z')
+                {
+                    continue;
+                }
                 letter = (char)(letter + shift);
                 if (letter > 'z')
                 {
@@ -108,7 +112,7 @@ namespace PasswordManagementSystem
             int passwordLength = NextRandom(3, 51);
             for (int i = 1; i < passwordLength; i++)
             {
-                int mNum = NextRandom(0, chars.Length - 1);
+                int mNum = NextRandom(0, chars.Length);
                 key += chars[mNum].ToString();
             }
 
@@ -116,7 +120,11 @@ namespace PasswordManagementSystem
             string cipheredPassword = Encipher(plainPassword, key);
 
             //Inserts account/email/username/cipheredpassword into the database with the associating userID
-            SendRequest("http://passwords.example/addPassword.php?userID='" + userID + "'&account='" + Escape(mAccount) + "'&email='" + Escape(mEmail) + "'&username='" + Escape(mUsername) + "'&password='" + Escape(cipheredPassword) + "'");
+            if (SendRequest("http://passwords.example/addPassword.php?userID='" + userID + "'&account='" + Escape(mAccount) + "'&email='" + Escape(mEmail) + "'&username='" + Escape(mUsername) + "'&password='" + Escape(cipheredPassword) + "'") == null)
+            {
+                //The error has already been shown, and the fields are kept to try again
+                return;
+            }
 
             //Gets the passID from the database by querying the the database by the account/email/username/password
             //The password is the ciphered password
@@ -125,9 +133,16 @@ namespace PasswordManagementSystem
                                                                                                                     + "'&email='" + Escape(mEmail)
                                                                                                                     + "'&username='" + Escape(mUsername)
                                                                                                                     + "'&password='" + Escape(cipheredPassword) + "'");
+            if (getPassID == null)
+            {
+                return;
+            }
             
             //Inserts the passID/userID/passkey into the passkey table
-            SendRequest("http://passwords.example/addKey.php?passID='" + getPassID + "'&userID='" + userID + "'&passKey='" + key + "'");
+            if (SendRequest("http://passwords.example/addKey.php?passID='" + getPassID + "'&userID='" + userID + "'&passKey='" + key + "'") == null)
+            {
+                return;
+            }
             #endregion
 
             //Output for the user to confirm the action

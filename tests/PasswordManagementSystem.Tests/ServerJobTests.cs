@@ -14,6 +14,7 @@ namespace PasswordManagementSystem.Tests
     public class ServerJobTests : IDisposable
     {
         private readonly Server server;
+        private readonly WebProxy proxy;
 
         public ServerJobTests()
         {
@@ -23,7 +24,8 @@ namespace PasswordManagementSystem.Tests
             probe.Stop();
             server = new Server(port, new[] { "bob:hunter2", "alice:secret" });
             server.Start();
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            proxy = new WebProxy("http://127.0.0.1:" + port);
+            WebRequest.DefaultWebProxy = proxy;
             FormLogin.userID = null;
         }
 
@@ -70,18 +72,26 @@ namespace PasswordManagementSystem.Tests
             form.Controls["textBoxPassword"].Text = "Pa55 word!";
             form.Controls["textBoxConfirm"].Text = "Pa55 word!";
 
+            //With the server unreachable the one message is the error, and the entry is kept to try again
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            Assert.Equal(1, Click(form, "buttonAdd"));
+            Assert.Empty(server.Passwords);
+            Assert.Equal("Pa55 word!", form.Controls["textBoxConfirm"].Text);
+
             //The one message is the confirmation
+            WebRequest.DefaultWebProxy = proxy;
             Assert.Equal(1, Click(form, "buttonAdd"));
             PasswordRow row = Assert.Single(server.Passwords);
             Assert.Equal("2", row.UserID);
-            Assert.Equal("vpxaIkdm", row.Account);
-            Assert.Equal("paxrtibpxaWithi", row.Email);
-            Assert.Equal("paxrtZ", row.Username);
+            //Only lowercase letters are shifted, so the rest reads back as it was typed
+            Assert.Equal("Mpxa Bdm", row.Account);
+            Assert.Equal("paxrt@bpxa.ithi", row.Email);
+            Assert.Equal("paxrt1", row.Username);
             KeyRow key = Assert.Single(server.Keys);
             Assert.Equal(row.PassID.ToString(), key.PassID);
             Assert.Equal("2", key.UserID);
             Assert.Equal("Pa55 word!", FormAddPassword.Decipher(row.Password, key.PassKey));
-            Assert.Matches("Add +--> User added a password for: vpxaIkdm$", File.ReadLines("Log.txt").Last());
+            Assert.Matches("Add +--> User added a password for: Mpxa Bdm$", File.ReadLines("Log.txt").Last());
             Assert.All(form.Controls.OfType<TextBox>(), box => Assert.Equal("", box.Text));
         }
     }
