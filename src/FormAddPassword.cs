@@ -101,26 +101,26 @@ namespace PasswordManagementSystem
             string userID = FormLogin.userID;
 
             //Puts strings through caesar cipher to encrypt before uploading to database
-            string mAccount = Caesar(textBoxAccount.Text, 15);
-            string mEmail = Caesar(textBoxEmail.Text, 15);
-            string mUsername = Caesar(textBoxUsername.Text, 15);
+            string cipheredAccount = Caesar(textBoxAccount.Text, 15);
+            string cipheredEmail = Caesar(textBoxEmail.Text, 15);
+            string cipheredUsername = Caesar(textBoxUsername.Text, 15);
             String plainPassword = textBoxPassword.Text;
             String key = "";
 
             //Generates a random key to put the password through vigenere cipher
             const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            int passwordLength = NextRandom(3, 51);
-            for (int i = 1; i < passwordLength; i++)
+            int keyLength = NextRandom(3, 51);
+            for (int i = 1; i < keyLength; i++)
             {
-                int mNum = NextRandom(0, chars.Length);
-                key += chars[mNum].ToString();
+                int charIndex = NextRandom(0, chars.Length);
+                key += chars[charIndex].ToString();
             }
 
             //Passes the password and the random key through the vigenere cipher to encipher the password
             string cipheredPassword = Encipher(plainPassword, key);
 
             //Inserts account/email/username/cipheredpassword into the database with the associating userID
-            if (SendRequest("http://passwords.example/addPassword.php?userID='" + userID + "'&account='" + Escape(mAccount) + "'&email='" + Escape(mEmail) + "'&username='" + Escape(mUsername) + "'&password='" + Escape(cipheredPassword) + "'") == null)
+            if (SendRequest("http://passwords.example/addPassword.php?userID='" + userID + "'&account='" + Escape(cipheredAccount) + "'&email='" + Escape(cipheredEmail) + "'&username='" + Escape(cipheredUsername) + "'&password='" + Escape(cipheredPassword) + "'") == null)
             {
                 //The error has already been shown, and the fields are kept to try again
                 return;
@@ -128,18 +128,18 @@ namespace PasswordManagementSystem
 
             //Gets the passID from the database by querying the the database by the account/email/username/password
             //The password is the ciphered password
-            string getPassID = SendRequest("http://passwords.example/getPass.php?userID='" + userID
-                                                                                                                    + "'&account='" + Escape(mAccount)
-                                                                                                                    + "'&email='" + Escape(mEmail)
-                                                                                                                    + "'&username='" + Escape(mUsername)
+            string passID = SendRequest("http://passwords.example/getPass.php?userID='" + userID
+                                                                                                                    + "'&account='" + Escape(cipheredAccount)
+                                                                                                                    + "'&email='" + Escape(cipheredEmail)
+                                                                                                                    + "'&username='" + Escape(cipheredUsername)
                                                                                                                     + "'&password='" + Escape(cipheredPassword) + "'");
-            if (getPassID == null)
+            if (passID == null)
             {
                 return;
             }
             
             //Inserts the passID/userID/passkey into the passkey table
-            if (SendRequest("http://passwords.example/addKey.php?passID='" + getPassID + "'&userID='" + userID + "'&passKey='" + key + "'") == null)
+            if (SendRequest("http://passwords.example/addKey.php?passID='" + passID + "'&userID='" + userID + "'&passKey='" + key + "'") == null)
             {
                 return;
             }
@@ -153,7 +153,7 @@ namespace PasswordManagementSystem
             //  Logs the time, the action type used, and a writeline message
             DateTime dateTime = DateTime.Now;
             string action = "Add";
-            string executedWorked = "--> User added a password for: " + mAccount;
+            string executedWorked = "--> User added a password for: " + cipheredAccount;
 
             //Writes to the Log.txt file
             using (StreamWriter writer = new StreamWriter("Log.txt", true))
