@@ -192,8 +192,8 @@ namespace PasswordManagementSystem
         private void buttonCancel_Click(object sender, EventArgs e)
         {
             // Opens form 
-            FormMainMenu form2 = new FormMainMenu();
-            form2.Show();
+            FormMainMenu formMainMenu = new FormMainMenu();
+            formMainMenu.Show();
             Close();
         }
         //Function used to upload to the database
@@ -217,26 +217,26 @@ namespace PasswordManagementSystem
         {
             if (FormBorderStyle == FormBorderStyle.None)
             {
-                this.MouseDown += new MouseEventHandler(AppFormBase_MouseDown);
-                this.MouseMove += new MouseEventHandler(AppFormBase_MouseMove);
-                this.MouseUp += new MouseEventHandler(AppFormBase_MouseUp);
+                this.MouseDown += new MouseEventHandler(FormAddPassword_MouseDown);
+                this.MouseMove += new MouseEventHandler(FormAddPassword_MouseMove);
+                this.MouseUp += new MouseEventHandler(FormAddPassword_MouseUp);
             }
             base.OnLoad(e);
         }
-        void AppFormBase_MouseDown(object sender, MouseEventArgs e)
+        void FormAddPassword_MouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)
                 return;
             downPoint = new Point(e.X, e.Y);
         }
-        void AppFormBase_MouseMove(object sender, MouseEventArgs e)
+        void FormAddPassword_MouseMove(object sender, MouseEventArgs e)
         {
             if (downPoint == Point.Empty)
                 return;
             var newLocation = new Point(this.Left + e.X - downPoint.X, this.Top + e.Y - downPoint.Y);
             this.Location = newLocation;
         }
-        void AppFormBase_MouseUp(object sender, MouseEventArgs e)
+        void FormAddPassword_MouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)
                 return;

@@ -53,8 +53,8 @@ namespace PasswordManagementSystem
 
             //Keeps the userID and opens the main menu
             userID = id;
-            FormMainMenu form2 = new FormMainMenu();
-            form2.Show();
+            FormMainMenu formMainMenu = new FormMainMenu();
+            formMainMenu.Show();
             Hide();
         }
 

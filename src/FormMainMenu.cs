@@ -20,8 +20,8 @@ namespace PasswordManagementSystem
         private void buttonAddPassword_Click(object sender, EventArgs e)
         {
             // Opens form 
-            FormAddPassword form2 = new FormAddPassword();
-            form2.Show();
+            FormAddPassword formAddPassword = new FormAddPassword();
+            formAddPassword.Show();
             Close();
         }
 
