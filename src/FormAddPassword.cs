@@ -113,7 +113,7 @@ namespace PasswordManagementSystem
             for (int i = 1; i < keyLength; i++)
             {
                 int charIndex = NextRandom(0, chars.Length);
-                key += chars[charIndex].ToString();
+                key += chars[charIndex];
             }
 
             //Passes the password and the random key through the vigenere cipher to encipher the password
@@ -233,8 +233,7 @@ namespace PasswordManagementSystem
         {
             if (downPoint == Point.Empty)
                 return;
-            var newLocation = new Point(this.Left + e.X - downPoint.X, this.Top + e.Y - downPoint.Y);
-            this.Location = newLocation;
+            this.Location = new Point(this.Left + e.X - downPoint.X, this.Top + e.Y - downPoint.Y);
         }
         void FormAddPassword_MouseUp(object sender, MouseEventArgs e)
         {
@@ -303,7 +302,7 @@ namespace PasswordManagementSystem
         {
             try
             {
-                var addr = new System.Net.Mail.MailAddress(email);
+                new System.Net.Mail.MailAddress(email);
                 return true;
             }
             catch
